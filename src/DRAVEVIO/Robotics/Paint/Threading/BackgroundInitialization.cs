@@ -6,15 +6,6 @@ using DRAVEVIO.Robotics.Paint.Logging;
 namespace DRAVEVIO.Robotics.Paint.Threading
 {
     /// <summary>
-    /// This interface is used to synchronize the data while the BackgroundInitialization
-    /// is reading in the data used to gather new data
-    /// </summary>
-    public interface IBackgroundInitialization
-    {
-        void WaitInitializationFinished();
-    }
-
-    /// <summary>
     /// This class is used to do a background initialisation
     /// </summary>
     public abstract class BackgroundInitialization : IBackgroundInitialization
