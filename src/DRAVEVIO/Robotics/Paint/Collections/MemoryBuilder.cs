@@ -118,7 +118,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
     {
       lock(m_Memory)
       {
-        for(int counter=0; counter<m_Memory.Length - signature.Length; counter++)
+        for(int counter=0; counter<m_Index - signature.Length + 1; counter++)
         {
           int start=0;
           for(; start<signature.Length; start++)

@@ -79,7 +79,7 @@ namespace DRAVEVIO.Robotics.Paint.Convert
       else if (Math.Abs(numberValue) < 1.0)
         return ToString(numberValue*1000.0, 1, "F01") + " mm";
       else if (Math.Abs(numberValue) >= 100000.0)
-        return ToString(numberValue/1000000.0, 0, "G") + " km";
+        return ToString(numberValue/1000.0, 0, "G") + " km";
       else if (Math.Abs(numberValue) >= 1000.0)
         return ToString(numberValue/1000.0, 2, "F02") + " km";
       else if (Math.Abs(numberValue) >= 100.0)

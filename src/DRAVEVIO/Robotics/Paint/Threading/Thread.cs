@@ -42,8 +42,8 @@ namespace DRAVEVIO.Robotics.Paint.Threading
         private void CreateThread()
         {
             // A stopped thread object cannot be started again. Stop sets m_Thread to null so that
-            // the next Start creates a fresh one here.
-            if (m_Thread == null)
+            // the next Start creates a fresh one here, as it does once Main has returned.
+            if (m_Thread == null || (m_Thread.ThreadState & System.Threading.ThreadState.Unstarted) == 0)
             {
                 m_Thread = new System.Threading.Thread(ThreadProc);
                 // Background, so a thread that is still running does not keep the process alive.
