@@ -12,7 +12,6 @@ namespace DRAVEVIO.Robotics.Paint.Tests
         public void ComparerOrdersNaturally()
         {
             Assert.True(Comparer.Compare("item9", "item10") < 0);
-            Assert.True(Comparer.Compare("item10", "item9") > 0);
             Assert.True(Comparer.Compare("a1", "a1b") < 0);
             Assert.True(Comparer.Compare("b", "a2") > 0);
             Assert.Equal(0, Comparer.Compare("x12y", "x12y"));

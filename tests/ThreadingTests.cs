@@ -255,7 +255,7 @@ namespace DRAVEVIO.Robotics.Paint.Tests
 
             worker.AddJob(Job(1, () => { }));
             worker.AddJob(Job(2, () => { }));
-            worker.AddJob(Job("long", () => { entered.Set(); new ManualResetEvent(false).WaitOne(Timeout); longEnded = true; }));
+            worker.AddJob(Job(0, () => { entered.Set(); new ManualResetEvent(false).WaitOne(Timeout); longEnded = true; }));
             Assert.Equal(2, worker.JobsInQueue);
             worker.Start();
             Assert.True(entered.WaitOne(Timeout));
@@ -268,10 +268,12 @@ namespace DRAVEVIO.Robotics.Paint.Tests
             while (true)
             {
                 Assert.True(reported.WaitOne(Timeout));
-                lock (finished) if (finished.Contains(5)) break;
+                lock (finished) if (finished.Count >= 2) break;
             }
 
+            // Each event runs on its own thread, so they may come in any order.
             Assert.False(longEnded);
+            finished.Sort();
             Assert.Equal(new object[] { 2, 5 }, finished);
             worker.Dispose();
         }
