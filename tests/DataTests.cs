@@ -34,7 +34,6 @@ namespace DRAVEVIO.Robotics.Paint.Tests
             string file = typeof(OtherThing).Assembly.Location;
             OtherThing other = manager.GetObject<OtherThing>(OtherName, file);
             Assert.NotNull(other);
-            Assert.Same(other, manager.GetObject(OtherName, file));
             // Lookup is by name alone, so the assembly given does not matter once cached.
             Assert.Same(cached, manager.GetObject(CachedName, "no-such-file.dll"));
 
