@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Threading;
 using Xunit;
 using DRAVEVIO.Robotics.Paint.Threading;
@@ -68,6 +69,16 @@ namespace DRAVEVIO.Robotics.Paint.Tests
                 {
                     Ended.Set();
                 }
+            }
+        }
+
+        class ErrorLines : StringWriter
+        {
+            public readonly ManualResetEvent Logged = new ManualResetEvent(false);
+
+            public override void WriteLine(string value)
+            {
+                if (value.Contains("InvalidOperationException")) Logged.Set();
             }
         }
 
@@ -275,6 +286,21 @@ namespace DRAVEVIO.Robotics.Paint.Tests
             Assert.False(longEnded);
             finished.Sort();
             Assert.Equal(new object[] { 2, 5 }, finished);
+
+            // A handler that throws on the event's own thread is logged, not left to end the process.
+            worker.OnJobFinished += job => { throw new InvalidOperationException(); };
+            ErrorLines errors = new ErrorLines();
+            TextWriter error = Console.Error;
+            Console.SetError(errors);
+            try
+            {
+                worker.AddJob(Job(6, () => { }));
+                Assert.True(errors.Logged.WaitOne(Timeout));
+            }
+            finally
+            {
+                Console.SetError(error);
+            }
             worker.Dispose();
         }
     }

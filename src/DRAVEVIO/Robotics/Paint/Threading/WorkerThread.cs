@@ -183,7 +183,14 @@ namespace DRAVEVIO.Robotics.Paint.Threading
             {
                 if (Worker == null || Job == null) return;
 
-                if (Worker.m_JobFinished != null) Worker.m_JobFinished(Job);
+                try
+                {
+                    if (Worker.m_JobFinished != null) Worker.m_JobFinished(Job);
+                }
+                catch (Exception e)
+                {
+                    Log.Exception(e);
+                }
             }
         }
 
