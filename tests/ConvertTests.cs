@@ -13,6 +13,7 @@ namespace DRAVEVIO.Robotics.Paint.Tests
         {
             Assert.True(Comparer.Compare("item9", "item10") < 0);
             Assert.True(Comparer.Compare("a1", "a1b") < 0);
+            Assert.True(Comparer.Compare("log99999999999", "log100000000000") < 0);
             Assert.True(Comparer.Compare("b", "a2") > 0);
             Assert.Equal(0, Comparer.Compare("x12y", "x12y"));
         }

@@ -60,9 +60,11 @@ namespace DRAVEVIO.Robotics.Paint.Compare
 
                     if ((_Numbers.IndexOf(ss1[0]) != -1) && (_Numbers.IndexOf(ss2[0]) != -1))
                     {
-                        int i1 = int.Parse(ss1);
-                        int i2 = int.Parse(ss2);
-                        compare = i1.CompareTo(i2);
+                        // Compared as text without leading zeros, shorter first, so a run of any
+                        // length is ordered by its value.
+                        string i1 = ss1.TrimStart('0');
+                        string i2 = ss2.TrimStart('0');
+                        compare = i1.Length != i2.Length ? i1.Length.CompareTo(i2.Length) : string.CompareOrdinal(i1, i2);
                     }
                     else
                     {
