@@ -86,6 +86,20 @@ namespace DRAVEVIO.Robotics.Paint.Tests
         }
 
         [Fact]
+        public void MemoryBuilderKeepsEveryByteAppendedFromTwoThreads()
+        {
+            // An initial size of 1 replaces the array on every Append.
+            MemoryBuilder shared = new MemoryBuilder(1);
+            System.Threading.ThreadStart fill = () => { for (int i = 0; i < 5000; i++) shared.Append((byte)1); };
+            System.Threading.Thread first = new System.Threading.Thread(fill), second = new System.Threading.Thread(fill);
+            first.Start();
+            second.Start();
+            Assert.True(first.Join(30000) && second.Join(30000));
+            Assert.Equal(10000, shared.Length);
+            Assert.DoesNotContain((byte)0, shared.Buffer);
+        }
+
+        [Fact]
         public void GrowingIsLoggedOnStandardError()
         {
             StringWriter captured = new StringWriter();

@@ -18,7 +18,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
 
     public void Append(byte[] bytes)
     {
-      lock(m_Memory)
+      lock(m_Lock)
       {
         if(m_Index + bytes.Length > m_Memory.Length)
         {
@@ -42,7 +42,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
       // A length larger than the array is clamped to the array length.
       int count = Math.Min(bytes.Length, length);
 
-      lock(m_Memory)
+      lock(m_Lock)
       {
         if(m_Index + count > m_Memory.Length)
         {
@@ -91,7 +91,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
 
     public void Append(byte value)
     {
-      lock(m_Memory)
+      lock(m_Lock)
       {
         if(m_Index + 1 > m_Memory.Length)
         {
@@ -116,7 +116,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
     /// </summary>
     public void TruncBeforeSignature(byte[] signature)
     {
-      lock(m_Memory)
+      lock(m_Lock)
       {
         for(int counter=0; counter<m_Index - signature.Length + 1; counter++)
         {
@@ -182,7 +182,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
       {
         byte[] buffer;
         
-        lock(m_Memory)
+        lock(m_Lock)
         {
           buffer = new byte[m_Index];
           Copy(m_Memory, 0, buffer, 0, m_Index);
@@ -194,7 +194,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
 
     public int IndexOf(byte[] signature)
     {
-      lock(m_Memory)
+      lock(m_Lock)
       {
         // The last start position is m_Index minus the signature length, so a match must lie
         // wholly within the valid bytes. Returns -1 when none is found.
@@ -219,7 +219,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
     {
       get
       {
-        lock(m_Memory)
+        lock(m_Lock)
         {
           if(index < m_Index)
             return m_Memory[index];
@@ -238,7 +238,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
 
     public void Remove(int index, int count)
     {
-      lock(m_Memory)
+      lock(m_Lock)
       {
         // A count running past the end is cut to the remaining bytes.
         if(index + count > m_Index)
@@ -255,7 +255,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
     {
       string text;
 
-      lock(m_Memory)
+      lock(m_Lock)
       {
         // Decodes only the valid bytes, using code page 1252.
         text = System.Text.Encoding.GetEncoding(1252).GetString(m_Memory, 0, m_Index);
@@ -267,6 +267,8 @@ namespace DRAVEVIO.Robotics.Paint.Collections
     #region Members
     private readonly int m_InitialSize;
     private volatile byte[] m_Memory;
+    // Growing replaces m_Memory, so the lock is held on an object that stays.
+    private readonly object m_Lock = new object();
     private volatile int m_Index;
     #endregion
   }
