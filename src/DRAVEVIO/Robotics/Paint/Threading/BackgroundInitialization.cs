@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Runtime.CompilerServices;
 using DRAVEVIO.Robotics.Paint;
 using DRAVEVIO.Robotics.Paint.Logging;
 
@@ -40,6 +41,9 @@ namespace DRAVEVIO.Robotics.Paint.Threading
         /// </summary>
         public event InitializationFinishedEventHandler InitializationFinished
         {
+            // Synchronized with the worker's setting of m_bInitialized, so a handler is either in
+            // the list it calls or queued here, never both.
+            [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
                 m_InitializationFinished += value;
@@ -151,13 +155,18 @@ namespace DRAVEVIO.Robotics.Paint.Threading
                 {
                     Log.Msg(Log.Severity.Error, "Threading.BackgroundInitialization::_Initialize(instance = " + instance.GetType().FullName + ") failed");
                 }
-                ((BackgroundInitialization)instance).m_bInitialized = true;
+                InitializationFinishedEventHandler handlers;
+                lock (instance)
+                {
+                    ((BackgroundInitialization)instance).m_bInitialized = true;
+                    handlers = ((BackgroundInitialization)instance).m_InitializationFinished;
+                }
                 ((BackgroundInitialization)instance).m_eventInitializationFinished.Set();
-                if (((BackgroundInitialization)instance).m_InitializationFinished != null)
+                if (handlers != null)
                 {
                     // Each handler is called separately so one that throws is logged and the rest
                     // are still called.
-                    foreach (InitializationFinishedEventHandler d in ((BackgroundInitialization)instance).m_InitializationFinished.GetInvocationList())
+                    foreach (InitializationFinishedEventHandler d in handlers.GetInvocationList())
                     {
                         try
                         {
