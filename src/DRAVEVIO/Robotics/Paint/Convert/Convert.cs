@@ -98,7 +98,7 @@ namespace DRAVEVIO.Robotics.Paint.Convert
 
     public static Color ToColor(string value)
     {
-      if (!Regex.IsMatch(value, @"\#[0-9a-fA-F]{6}"))
+      if (!Regex.IsMatch(value, @"^\#[0-9a-fA-F]{6}"))
       {
         Exception exc = new Exception("Convert.ToColor(value='"
           + value + "') not a color definition of type '#rrggbb' as hex");
