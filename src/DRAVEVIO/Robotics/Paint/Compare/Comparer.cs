@@ -62,9 +62,9 @@ namespace DRAVEVIO.Robotics.Paint.Compare
                     {
                         // Compared as text without leading zeros, shorter first, so a run of any
                         // length is ordered by its value.
-                        string i1 = ss1.TrimStart('0');
-                        string i2 = ss2.TrimStart('0');
-                        compare = i1.Length != i2.Length ? i1.Length.CompareTo(i2.Length) : string.CompareOrdinal(i1, i2);
+                        string digits1 = ss1.TrimStart('0');
+                        string digits2 = ss2.TrimStart('0');
+                        compare = digits1.Length != digits2.Length ? digits1.Length.CompareTo(digits2.Length) : string.CompareOrdinal(digits1, digits2);
                     }
                     else
                     {

@@ -120,14 +120,14 @@ namespace DRAVEVIO.Robotics.Paint.Threading
         {
             // Initialize runs on a pool thread; the caller returns at once and uses
             // WaitInitializationFinished or the event to learn the result.
-            ThreadPool.QueueUserWorkItem(_Initizalize, this);
+            ThreadPool.QueueUserWorkItem(_Initialize, this);
         }
 
         /// <summary>
         /// the worker method
         /// </summary>
         /// <param name="instance"></param>
-        private static void _Initizalize(object instance)
+        private static void _Initialize(object instance)
         {
             if (instance == null)
             {

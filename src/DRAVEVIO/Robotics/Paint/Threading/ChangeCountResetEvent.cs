@@ -24,16 +24,16 @@ namespace DRAVEVIO.Robotics.Paint.Threading
         public bool WaitOne(int timeout, T waitObject)
         {
             long ticksStart = DateTime.Now.Ticks;
-            int i = timeout;
+            int remaining = timeout;
             bool foundInList = false;
-            while (!(foundInList = ContainsValue(waitObject)) && i > 0)
+            while (!(foundInList = ContainsValue(waitObject)) && remaining > 0)
             {
                 // Any Set wakes this wait, not only one for waitObject, so the loop checks the
                 // list again and waits only for the time left.
-                WaitOne(i);
+                WaitOne(remaining);
                 // Remaining time in milliseconds from the fixed start, since DateTime ticks are
                 // 100 ns. Example: timeout 4000 and 1500 ms elapsed gives 2500.
-                i = (int)((ticksStart + (timeout * 10000L) - DateTime.Now.Ticks) / 10000L);
+                remaining = (int)((ticksStart + (timeout * 10000L) - DateTime.Now.Ticks) / 10000L);
             }
             if (foundInList)
             {

@@ -16,7 +16,7 @@ namespace DRAVEVIO.Robotics.Paint.Threading
         /// </summary>
         private System.Threading.Thread _thread;
         private System.Threading.Thread _threadTimer;
-        private volatile int _timer;
+        private volatile int _timeLimit;
         private volatile bool _finished;
 
         /// <summary>
@@ -36,10 +36,10 @@ namespace DRAVEVIO.Robotics.Paint.Threading
         /// <summary>
         /// Creates a new time limited thread
         /// </summary>
-        /// <param name="timelimit">the withe maintimer will be started before executing the thread</param>
+        /// <param name="timelimit">the time limit in milliseconds, counted from Start</param>
         public TimeLimitedThread(int timelimit)
         {
-            _timer = timelimit;
+            _timeLimit = timelimit;
 
             _thread = new System.Threading.Thread(this._Start);
             _thread.Name = "TimeLimitedThread";
@@ -83,7 +83,7 @@ namespace DRAVEVIO.Robotics.Paint.Threading
             int elapsed = 0;
             // Polls every 50 ms, so the abort comes up to about 50 ms after the limit. The default
             // of 10000 ms takes 200 polls.
-            while (elapsed < _timer && !_finished)
+            while (elapsed < _timeLimit && !_finished)
             {
                 System.Threading.Thread.Sleep(sleep);
                 elapsed += sleep;
@@ -92,7 +92,7 @@ namespace DRAVEVIO.Robotics.Paint.Threading
 
             if (_thread != null)
             {
-                Log.Msg(Log.Severity.DEBUG, GetType().ToString() + "::Timer(): Thread execution exeeded " + _timer + "ms abording it");
+                Log.Msg(Log.Severity.DEBUG, GetType().ToString() + "::Timer(): Thread execution exeeded " + _timeLimit + "ms abording it");
                 _thread.Abort();
                 _thread = null;
             }

@@ -30,15 +30,15 @@ namespace DRAVEVIO.Robotics.Paint.Threading
         }
         private static void _TimerProc<T>(object state)
         {
-            TimerData<T> time = state as TimerData<T>;
-            if (time == null) return;
+            TimerData<T> timerData = state as TimerData<T>;
+            if (timerData == null) return;
 
             // A time of zero or less calls the handler at once.
-            if (time.Time > 0)
-                System.Threading.Thread.Sleep(time.Time);
+            if (timerData.Time > 0)
+                System.Threading.Thread.Sleep(timerData.Time);
 
             // Exceptions from the handler are not caught here. They surface on the pool thread.
-            time.TimerProc(time.User);
+            timerData.TimerProc(timerData.User);
         }
 
         private class TimerData<T>

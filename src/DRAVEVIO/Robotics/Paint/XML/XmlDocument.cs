@@ -21,8 +21,8 @@ namespace DRAVEVIO.Robotics.Paint.XML
             String[] parts = path.Split('/');
             XmlNode node = this;
             int index;
-            int i2;
-            int i3;
+            int bracketOpen;
+            int bracketClose;
             String name;
             XmlNode newNode = null;
             foreach (String part in parts)
@@ -30,14 +30,14 @@ namespace DRAVEVIO.Robotics.Paint.XML
                 if (part.Length > 0)
                 {
                     index = 0;
-                    i2 = part.IndexOf('[');
-                    i3 = part.IndexOf(']');
-                    if ((i2 != -1) && (i3 > i2))
+                    bracketOpen = part.IndexOf('[');
+                    bracketClose = part.IndexOf(']');
+                    if ((bracketOpen != -1) && (bracketClose > bracketOpen))
                     {
                         index = part.IndexOf(']');
                         // A non-numeric index makes int.Parse throw FormatException.
-                        index = int.Parse(part.Substring(i2 + 1, i3 - i2 - 1));
-                        name = part.Remove(i2, part.Length - i2);
+                        index = int.Parse(part.Substring(bracketOpen + 1, bracketClose - bracketOpen - 1));
+                        name = part.Remove(bracketOpen, part.Length - bracketOpen);
                     }
                     else
                         name = part;
