@@ -122,17 +122,17 @@ namespace DRAVEVIO.Robotics.Paint.Convert
       // "1000".
       if (Math.Abs(value) > 1000000000)
       {
-        long G = (long)(value/1000000000);
+        long G = value/1000000000;
         return G.ToString() + " G";
       }
       if (Math.Abs(value) > 1000000)
       {
-        long M = (long)(value/1000000);
+        long M = value/1000000;
         return M.ToString() + " M";
       }
             
       if(Math.Abs(value) > 1000)
-        return ((long)(value/1000)).ToString() + " k";
+        return (value/1000).ToString() + " k";
       
       return value.ToString();
     }

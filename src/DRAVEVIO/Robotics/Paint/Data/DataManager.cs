@@ -25,10 +25,10 @@ namespace DRAVEVIO.Robotics.Paint.Data
         // Each disposal is guarded, so one failing instance does not stop the rest.
         try
         {
-          object instance = dataInstance.Instance as IDisposable;
+          IDisposable instance = dataInstance.Instance as IDisposable;
           if (instance != null)
           {
-            ((IDisposable)instance).Dispose();
+            instance.Dispose();
           }
         }
         catch
