@@ -172,6 +172,10 @@ namespace DRAVEVIO.Robotics.Paint.Tests
             Assert.True(runner.Stop());
             Assert.Equal(3, runner.Runs);
             Assert.Equal(new[] { true, true, false }, finished);
+
+            // Main may return before Start has finished.
+            for (int i = 0; i < 2000; i++)
+                Assert.True(new Runner().Start());
         }
 
         [Fact]

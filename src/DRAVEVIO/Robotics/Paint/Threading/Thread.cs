@@ -135,8 +135,10 @@ namespace DRAVEVIO.Robotics.Paint.Threading
             CreateThread();
             lock (m_Thread)
             {
-                m_Thread.Start();
+                // Set before Start: a Main that returns at once leaves a dead thread, whose
+                // priority can no longer be set.
                 m_Thread.Priority = priority;
+                m_Thread.Start();
             }
 
             return true;
