@@ -33,7 +33,7 @@ namespace DRAVEVIO.Robotics.Paint.Threading
                 WaitOne(remaining);
                 // Remaining time in milliseconds from the fixed start, since DateTime ticks are
                 // 100 ns. Example: timeout 4000 and 1500 ms elapsed gives 2500.
-                remaining = (int)((ticksStart + (timeout * 10000L) - DateTime.Now.Ticks) / 10000L);
+                remaining = (int)((ticksStart + (timeout * TimeSpan.TicksPerMillisecond) - DateTime.Now.Ticks) / TimeSpan.TicksPerMillisecond);
             }
             if (foundInList)
             {
@@ -57,7 +57,7 @@ namespace DRAVEVIO.Robotics.Paint.Threading
             {
                 // Each entry expires _timeout ms after it is set; expired entries are dropped on
                 // the next Set. Example: _timeout 4000 keeps an entry about 4 s.
-                _changeCount.Add(new KeyValuePair<long, T>(DateTime.Now.Ticks + (_timeout * 10000L), waitObject));
+                _changeCount.Add(new KeyValuePair<long, T>(DateTime.Now.Ticks + (_timeout * TimeSpan.TicksPerMillisecond), waitObject));
             }
             Set();
         }
