@@ -159,10 +159,6 @@ namespace DRAVEVIO.Robotics.Paint.Threading
                                 job = null;
                             }
                         }
-                        lock (m_Jobs)
-                        {
-                            anyJob = m_Jobs.Count > 0;
-                        }
                     }
                 }
             }

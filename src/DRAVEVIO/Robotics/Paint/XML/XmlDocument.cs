@@ -34,7 +34,6 @@ namespace DRAVEVIO.Robotics.Paint.XML
                     bracketClose = part.IndexOf(']');
                     if ((bracketOpen != -1) && (bracketClose > bracketOpen))
                     {
-                        index = part.IndexOf(']');
                         // A non-numeric index makes int.Parse throw FormatException.
                         index = int.Parse(part.Substring(bracketOpen + 1, bracketClose - bracketOpen - 1));
                         name = part.Remove(bracketOpen, part.Length - bracketOpen);
