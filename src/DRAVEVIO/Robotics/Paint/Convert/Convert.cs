@@ -114,7 +114,7 @@ namespace DRAVEVIO.Robotics.Paint.Convert
     }
 
     /// <summary>
-    /// lang='C#' Convert number into unitised string format e.g. 1 k 
+    /// Convert number into unitised string format e.g. 1 k 
     /// </summary>
     public static string ToUnitString(long value)
     {
