@@ -11,7 +11,6 @@ namespace DRAVEVIO.Robotics.Paint.Logging
         {
             DEBUG,
             Warning,
-            WARNING = Warning,
             Error
         }
 

@@ -199,7 +199,7 @@ namespace DRAVEVIO.Robotics.Paint.Threading
                 // With a cap of 3 and 3 queued, adding a fourth drops the first.
                 while (m_MaxQueuedJobs > 0 && m_Jobs.Count > m_MaxQueuedJobs)
                 {
-                    Log.Msg(Log.Severity.WARNING, GetType().ToString() + "::AddJob(..): Max jobs queued reached, dropping queued job " + newJob.ToString());
+                    Log.Msg(Log.Severity.Warning, GetType().ToString() + "::AddJob(..): Max jobs queued reached, dropping queued job " + newJob.ToString());
                     m_Jobs.Dequeue();
                 }
             }
